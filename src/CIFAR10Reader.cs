@@ -32,7 +32,7 @@ namespace TestConvNet
         public static string urlLabel = @"http://cs.stanford.edu/people/karpathy/convnetjs/demo/cifar10/cifar10_labels.js";
         public static string urlImage = @"http://cs.stanford.edu/people/karpathy/convnetjs/demo/cifar10/cifar10_batch_{0}.png";
         public static string urlJson = @"http://cs.stanford.edu/people/karpathy/convnetjs/demo/cifar10_snapshot.json";
-        public static string saveFolder = @".\..\data\";
+        public static string saveFolder = Path.Combine("..", "data");
 
         /// <summary>
         /// This is asynchronous
@@ -51,9 +51,9 @@ namespace TestConvNet
                 for(int i = 0; i < size; i++)
                 {
                     // Each label is one digit followed by two separator characters after a
-                    // 12-character prefix, so label i sits at offset 12 + 3i; e.g. label 2 is at
-                    // offset 18.
-                    data_lab[n][i] = (byte)(result[12 + i * 3] - '0');
+                    // 12-character prefix, and batch n starts at label 1000n, so label i of batch
+                    // n sits at offset 12 + 3 * (1000n + i); e.g. label 2 of batch 0 is at 18.
+                    data_lab[n][i] = (byte)(result[12 + (size * n + i) * 3] - '0');
                 }
             };
             wc.DownloadStringAsync(new Uri(urlLabel));            

@@ -1,0 +1,98 @@
+using System;
+using Neon.NeuroNet;
+using SimpleJSON;
+
+namespace Neon.Filter
+{
+    /// <summary>
+    /// Max pooling; the switches keep where in the input each max came from.
+    /// </summary>
+    public class PoolLayer : Layer
+    {
+        public int sx, sy, stride, pad, in_depth;
+        public int[] switchx, switchy;
+
+        public PoolLayer() : base("pool") { }
+        public PoolLayer(Layer prev, int sx, int stride, int pad) : base("pool", prev)
+        {
+            this.sx = sx;
+            this.sy = sx;
+            this.stride = stride;
+            this.pad = pad;
+            in_depth = prev.out_depth;
+            out_sx = (prev.out_sx + pad * 2 - sx) / stride + 1;
+            out_sy = (prev.out_sy + pad * 2 - sy) / stride + 1;
+        }
+
+        public override Volume forward(Volume V)
+        {
+            in_act = V;
+            var A = new Volume(out_sx, out_sy, out_depth, 0);
+            // New switches each pass, so that a concurrent pass keeps its own.
+            var swx = new int[A.w.Length];
+            var swy = new int[A.w.Length];
+            for (int d = 0; d < out_depth; d++)
+            {
+                for (int ay = 0, y = -pad; ay < out_sy; ay++, y += stride)
+                {
+                    for (int ax = 0, x = -pad; ax < out_sx; ax++, x += stride)
+                    {
+                        double a = double.NegativeInfinity;
+                        int winx = -1, winy = -1;
+                        for (int fy = 0; fy < sy; fy++)
+                        {
+                            int oy = y + fy;
+                            for (int fx = 0; fx < sx; fx++)
+                            {
+                                int ox = x + fx;
+                                if (oy >= 0 && oy < V.sy && ox >= 0 && ox < V.sx)
+                                {
+                                    double v = V.get(ox, oy, d);
+                                    if (v > a) { a = v; winx = ox; winy = oy; }
+                                }
+                            }
+                        }
+                        int n = A.index(ax, ay, d);
+                        swx[n] = winx;
+                        swy[n] = winy;
+                        A.w[n] = a;
+                    }
+                }
+            }
+            switchx = swx;
+            switchy = swy;
+            out_act = A;
+            return A;
+        }
+
+        public override void backward()
+        {
+            var V = in_act;
+            Array.Clear(V.dw, 0, V.dw.Length);
+            for (int n = 0; n < out_act.w.Length; n++)
+            {
+                V.dw[V.index(switchx[n], switchy[n], n % out_depth)] += out_act.dw[n];
+            }
+        }
+
+        public override JSONNode toJSON()
+        {
+            var json = base.toJSON();
+            json.Add("sx", sx);
+            json.Add("sy", sy);
+            json.Add("stride", stride);
+            json.Add("pad", pad);
+            json.Add("in_depth", in_depth);
+            return json;
+        }
+        protected override void fromJSON(JSONNode json)
+        {
+            base.fromJSON(json);
+            sx = json["sx"].AsInt;
+            sy = json["sy"].AsInt;
+            stride = json["stride"].AsInt;
+            pad = json["pad"].AsInt;
+            in_depth = json["in_depth"].AsInt;
+        }
+    }
+}
