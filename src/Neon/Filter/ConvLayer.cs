@@ -1,24 +1,14 @@
 using System;
 using Neon.NeuroNet;
-using SimpleJSON;
 
 namespace Neon.Filter
 {
-    public class ConvLayer : Layer
+    public class ConvLayer : SlideLayer
     {
-        public int sx, sy, stride, pad, in_depth;
-
         public ConvLayer() : base("conv") { }
-        public ConvLayer(Layer prev, int sx, int filters, int stride, int pad) : base("conv")
+        public ConvLayer(Layer prev, int sx, int filters, int stride, int pad) : base("conv", prev, sx, stride, pad)
         {
-            this.sx = sx;
-            this.sy = sx;
-            this.stride = stride;
-            this.pad = pad;
-            in_depth = prev.out_depth;
             out_depth = filters;
-            out_sx = (prev.out_sx + pad * 2 - sx) / stride + 1;
-            out_sy = (prev.out_sy + pad * 2 - sy) / stride + 1;
             makeFilters(filters, sx, sy, in_depth);
         }
 
@@ -88,26 +78,6 @@ namespace Neon.Filter
                     }
                 }
             }
-        }
-
-        public override JSONNode toJSON()
-        {
-            var json = base.toJSON();
-            json.Add("sx", sx);
-            json.Add("sy", sy);
-            json.Add("stride", stride);
-            json.Add("pad", pad);
-            json.Add("in_depth", in_depth);
-            return json;
-        }
-        protected override void fromJSON(JSONNode json)
-        {
-            base.fromJSON(json);
-            sx = json["sx"].AsInt;
-            sy = json["sy"].AsInt;
-            stride = json["stride"].AsInt;
-            pad = json["pad"].AsInt;
-            in_depth = json["in_depth"].AsInt;
         }
     }
 }

@@ -1,28 +1,17 @@
 using System;
 using Neon.NeuroNet;
-using SimpleJSON;
 
 namespace Neon.Filter
 {
     /// <summary>
     /// Max pooling; the switches keep where in the input each max came from.
     /// </summary>
-    public class PoolLayer : Layer
+    public class PoolLayer : SlideLayer
     {
-        public int sx, sy, stride, pad, in_depth;
         public int[] switchx, switchy;
 
         public PoolLayer() : base("pool") { }
-        public PoolLayer(Layer prev, int sx, int stride, int pad) : base("pool", prev)
-        {
-            this.sx = sx;
-            this.sy = sx;
-            this.stride = stride;
-            this.pad = pad;
-            in_depth = prev.out_depth;
-            out_sx = (prev.out_sx + pad * 2 - sx) / stride + 1;
-            out_sy = (prev.out_sy + pad * 2 - sy) / stride + 1;
-        }
+        public PoolLayer(Layer prev, int sx, int stride, int pad) : base("pool", prev, sx, stride, pad) { }
 
         public override Volume forward(Volume V)
         {
@@ -73,26 +62,6 @@ namespace Neon.Filter
             {
                 V.dw[V.index(switchx[n], switchy[n], n % out_depth)] += out_act.dw[n];
             }
-        }
-
-        public override JSONNode toJSON()
-        {
-            var json = base.toJSON();
-            json.Add("sx", sx);
-            json.Add("sy", sy);
-            json.Add("stride", stride);
-            json.Add("pad", pad);
-            json.Add("in_depth", in_depth);
-            return json;
-        }
-        protected override void fromJSON(JSONNode json)
-        {
-            base.fromJSON(json);
-            sx = json["sx"].AsInt;
-            sy = json["sy"].AsInt;
-            stride = json["stride"].AsInt;
-            pad = json["pad"].AsInt;
-            in_depth = json["in_depth"].AsInt;
         }
     }
 }

@@ -35,25 +35,17 @@ namespace Neon.NeuroNet
             return v;
         }
 
-        public Volume Clone()
-        {
-            var v = (Volume)MemberwiseClone();
-            v.w = (double[])w.Clone();
-            v.dw = (double[])dw.Clone();
-            return v;
-        }
-
         public int index(int x, int y, int d)
         {
             return ((sx * y) + x) * depth + d;
         }
         public double get(int x, int y, int d)
         {
-            return w[((sx * y) + x) * depth + d];
+            return w[index(x, y, d)];
         }
         public void set(int x, int y, int d, double v)
         {
-            w[((sx * y) + x) * depth + d] = v;
+            w[index(x, y, d)] = v;
         }
 
         public static Volume label(int n, int y)
