@@ -33,6 +33,33 @@ namespace TestConvNet.Tests
         }
 
         [Fact]
+        public void CudaRunsAndTheGpuCheckEachReportTheirOwnBatch()
+        {
+            var t = Started();
+            var rnd = new Random(7);
+            // The Test button's run of 4, then two Cuda runs of 100.
+            TestCudaTrainer.Test(t);
+            TestCudaTrainer.ProcessTest();
+            t.trainer.GetLoss(out double loss4, out _, out _, 100);
+            t.RunTrainCuda(rnd, false);
+            t.trainer.GetLoss(out double loss100, out _, out _, 100);
+            t.RunTrainCuda(rnd, false);
+            Assert.Equal(loss100, t.xlossGraph.v[t.xlossGraph.p - 1]);
+            Assert.Equal((loss4 + loss100) / 2, t.xLossWindow.average, 12);
+
+            // A run of 4 after runs of 100 leaves no values of theirs in its loss and hits.
+            t.trainer.CopyToHostFilters();
+            TestCudaTrainer.Test(t);
+            var cpu = Enumerable.Range(0, 4).Select(i => TestCudaTrainer.trainer.train(t.samInputs[i], t.samOutputs[i])).ToArray();
+            int hits = Enumerable.Range(0, 4).Count(i => cpu[i].lastVol.GetPrediction() == t.samOutputs[i].GetPrediction());
+            t.trainer.SetSamples(t.samInputs, t.samOutputs);
+            t.trainer.TrainSamples(100, 4, 1);
+            t.trainer.GetLoss(out double loss, out _, out double n, 100);
+            Assert.Equal(cpu.Average(c => c.cost_loss), loss, 9);
+            Assert.Equal(hits, n);
+        }
+
+        [Fact]
         public void GpuCheckAgreesWithTheCpuTrainer()
         {
             var t = Started();

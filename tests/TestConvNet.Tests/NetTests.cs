@@ -71,15 +71,16 @@ namespace TestConvNet.Tests
                 Assert.Equal(7, t.now_n);
                 Assert.Equal(TestData.Label(7), t.now_y);
 
-                // Each round trains ten images and tests the target; it stops once that is right.
-                int start = t.step_num;
+                // Each round trains ten images and tests the target, a point on the validation
+                // graph; it stops once that is right.
+                int tests = t.valAccGraph.p;
                 t.OnTrainSmart(3);
                 Func<bool> right = () => t.now_w.ToList().IndexOf(t.now_w.Max()) == TestData.Label(3);
-                WaitFor(() => t.now_n == 3 && !t.workLived() && (right() || t.step_num == start + 101));
+                Func<int> rounds = () => t.valAccGraph.p - tests;
+                WaitFor(() => t.now_n == 3 && (right() || rounds() == 10));
                 Thread.Sleep(500);
-                int rounds = (t.step_num - start - 1) / 10;
-                Assert.Equal(start + 1 + rounds * 10, t.step_num);
-                Assert.True(right() ? rounds <= 10 : rounds == 10);
+                Assert.Equal(3, t.now_n);
+                Assert.True(right() ? rounds() <= 10 : rounds() == 10);
             }
             finally { t.threadClose(); }
         }

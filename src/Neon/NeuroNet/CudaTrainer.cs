@@ -160,12 +160,12 @@ namespace Neon.NeuroNet
             mDevice.CopyToHost(hHit, dHit, mStream);
             mDevice.CopyToHost(hL2, dL2, mStream);
             sync();
-            for (int b = 0; b < batch; b++)
+            for (int b = 0; b < mBatch; b++)
             {
                 loss += hLoss[b];
                 n += hHit[b];
             }
-            loss /= batch;
+            loss /= mBatch;
             foreach (double s in hL2) { l2 += opt.l2_decay * s / 2; }
         }
 
