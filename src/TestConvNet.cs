@@ -44,14 +44,14 @@ namespace TestConvNet
         public int workingCount;
         public Queue<WorkUnit> workQueue = new Queue<WorkUnit>();
         /// <summary>
-        /// True while more than n units are queued and at least one worker is busy.
+        /// True while more than n units are queued or at least one worker is busy.
         /// </summary>
         public bool workLived(int n = 0)
         {
             bool on;
             lock (((System.Collections.ICollection)workQueue).SyncRoot)
             {
-                on = workQueue.Count > n && workingCount > 0;
+                on = workQueue.Count > n || workingCount > 0;
             }
             return on;
         }
@@ -153,6 +153,8 @@ namespace TestConvNet
         }
         public void ResetTrainer()
         {
+            // Old workers stop before the trainer they train with is replaced.
+            threadClose();
             step_num = 0;
             step_count = 0;
             ResetWindow();
@@ -228,9 +230,9 @@ namespace TestConvNet
             ReadVolume(n, out var x, out var y, sam);
             var xLabel = Volume.label(10, y);
 
-            // Runs concurrently on worker threads; stats and the windows are shared without
-            // locking.
-            stats = trainer.trainGp(x, xLabel, proc);
+            // Runs concurrently on worker threads: this worker reads its own result from the local,
+            // since another worker may replace the shared stats meanwhile.
+            var stats = this.stats = trainer.trainGp(x, xLabel, proc);
             double loss = stats.cost_loss;
             double wLoss = stats.l2_decay_loss;
 
@@ -292,7 +294,7 @@ namespace TestConvNet
             {
                 for (int i = 0; i < threads.Length; i++)
                 {
-                    while (!threads[i].Join(100));
+                    while (threads[i] != null && !threads[i].Join(100));
                     threads[i] = null;
                 }
             }
@@ -309,9 +311,12 @@ namespace TestConvNet
                 if (work != null)
                 {
                     trainImage(work.n, procInst, work.sam, work.snap);
-                    step_num++;
-                    step_count++;
-                    workingCount--;
+                    lock (((System.Collections.ICollection)workQueue).SyncRoot)
+                    {
+                        step_num++;
+                        step_count++;
+                        workingCount--;
+                    }
                 }
                 else
                 {
@@ -395,7 +400,7 @@ namespace TestConvNet
 
                 if (lvalue != 0)
                 {
-                    trainAccWindow.add(lvalue);
+                    trainAccWindow.add(nvalue / batch);
                     xLossWindow.add(lvalue);
                     wLossWindow.add(rvalue);
                     xlossGraph.add(lvalue);

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Drawing;
 using System.IO;
@@ -21,6 +22,7 @@ namespace TestConvNet
                 form.Show();
 
                 var volX = ReadVolume(bitmap);
+                bitmap.Dispose();
                 form.OnReadVolume(volX);
 
                 var net = MakeNet(volX, trainedNet);
@@ -39,11 +41,21 @@ namespace TestConvNet
         }
         public static bool GetBitmap(string pathfile, out Bitmap bmp)
         {
-            // The stream is closed after construction while the Bitmap is still used later.
-            using (FileStream fs = new FileStream(pathfile, FileMode.Open))//select stream
+            bmp = null;
+            try
             {
-                bmp = new Bitmap(fs);//bitmap class gets image from stream
-                if (bmp == null) { return false; }
+                // Copied at the trained net's 32x32 input size, so the copy outlives the stream
+                // and an image of any size fits MakeNet's layers.
+                using (FileStream fs = new FileStream(pathfile, FileMode.Open))//select stream
+                using (Bitmap src = new Bitmap(fs))//bitmap class gets image from stream
+                {
+                    bmp = new Bitmap(src, 32, 32);
+                    if (bmp == null) { return false; }
+                }
+            }
+            catch (Exception e) when (e is IOException || e is ArgumentException)
+            {
+                return false; // a missing or non-image file
             }
 
             return true;

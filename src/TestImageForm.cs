@@ -21,6 +21,7 @@ namespace TestConvNet {
         public void OnReadVolume(Volume v) {
             // The image panel is refreshed below so the new bitmap replaces the previous record at
             // once.
+            iset.bmp.Dispose();
             iset.bmp = NeonForm.NNDrawer.MakeBitmap(v, 1);
             labelProgress.Text = "Read Volume";
             panelImage.Refresh();

@@ -30,6 +30,7 @@ namespace TestConvNet.Tests
             Assert.Equal(100, t.step_num);
             Assert.Equal(loss, t.xLossWindow.average);
             Assert.Equal(l2, t.wLossWindow.average);
+            Assert.Equal(n / 100, t.trainAccWindow.average);
         }
 
         [Fact]

@@ -83,6 +83,11 @@ namespace TestConvNet.Tests
                 Assert.True(right() ? rounds() <= 10 : rounds() == 10);
             }
             finally { t.threadClose(); }
+
+            // A unit a worker has taken keeps the work alive after the queue empties.
+            t.workAdd(1, TestConvNet.Sample.origin, false);
+            t.workDequeue();
+            Assert.True(t.workLived());
         }
 
         [Fact]
@@ -153,6 +158,12 @@ namespace TestConvNet.Tests
             t.ReadVolume(3, out var x, out _, TestConvNet.Sample.origin);
             Assert.Equal(x.w, vol.w);
             Assert.Equal(t.net.Forward(x).w, TestImage.MakeNet(vol, t.net).Forward(vol).w);
+
+            // A larger image is scaled to the net's input, so all the trained weights apply.
+            new Bitmap(bmp, 64, 64).Save(file);
+            Assert.True(TestImage.GetBitmap(file, out read));
+            vol = TestImage.ReadVolume(read);
+            Assert.Equal(t.net.Forward(vol).w, TestImage.MakeNet(vol, t.net).Forward(vol).w);
         }
 
         [Fact]
