@@ -33,9 +33,8 @@ namespace TestConvNet
         }
         public static void ProcessTest()
         {
-            // Matches the trainer batch_size of 4, so the CPU side applies one update just as the
-            // GPU does.
-            int size = 4;
+            // The trainer's batch size, so the CPU side applies one update just as the GPU does.
+            int size = trainer.BatchSize;
             for (int i = 0; i < size; i++)
             {
                 trainer.train(testnet.samInputs[i], testnet.samOutputs[i]);
