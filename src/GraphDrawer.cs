@@ -79,9 +79,9 @@ namespace TestConvNet
             Point prev = new Point(0, 0);
             for (int i = 0; i < graph.p; i++)
             {
-                double x = (i);
+                double x = i;
                 double y = graph.v[i];
-                double p1 = (x - 0) / graph.size;
+                double p1 = x / graph.size;
                 // If maxv equals minv this divides by zero and the point lands at an undefined
                 // height.
                 double p2 = (y - graph.minv) / (graph.maxv - graph.minv);
