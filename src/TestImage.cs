@@ -73,14 +73,10 @@ namespace TestConvNet
                 {
                     for (int j1 = 0; j1 < y; j1++)
                     {
-                        int xtarget = j1;
-                        if (xtarget < 0 || xtarget >= y) { continue; }
-                        if (j0 < 0 || j0 >= x) { continue; }
-
                         var c = bitmap.GetPixel(j0, j1);
                         double d = IMath.Select(i, new byte[] { c.R, c.G, c.B });
                         // Same -0.5..0.5 scaling as training, with no shift or mirror.
-                        volX.set(j0, xtarget, i, d / 255.0 - 0.5);
+                        volX.set(j0, j1, i, d / 255.0 - 0.5);
                     }
                 }
             }
