@@ -353,11 +353,11 @@ namespace TestConvNet
             // Hit test assumes a 150 by 100 pixel cell per image set; for example a click at (320,
             // 230) gives column 2, row 2, index 2*colume+2.
             int x = e.X / 150;
-            int y = (e.Y / 100) * cdraw.colume + x;
+            int index = (e.Y / 100) * cdraw.colume + x;
             // Clicks past the last drawn set are ignored.
-            if (y < cdraw.imagesets.Count)
+            if (index < cdraw.imagesets.Count)
             {
-                ImageSet imgset = cdraw.imagesets[y];
+                ImageSet imgset = cdraw.imagesets[index];
                 textTestImg.Text = imgset.num.ToString();
             }
         }
