@@ -44,14 +44,15 @@ namespace TestConvNet
         public int workingCount;
         public Queue<WorkUnit> workQueue = new Queue<WorkUnit>();
         /// <summary>
-        /// True while more than n units are queued or at least one worker is busy.
+        /// True while more than n units are queued with a worker to take them, or at least one
+        /// worker is busy.
         /// </summary>
         public bool workLived(int n = 0)
         {
             bool on;
             lock (((System.Collections.ICollection)workQueue).SyncRoot)
             {
-                on = workQueue.Count > n || workingCount > 0;
+                on = (workQueue.Count > n && threads.Length > 0) || workingCount > 0;
             }
             return on;
         }

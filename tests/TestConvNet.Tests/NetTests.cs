@@ -88,6 +88,12 @@ namespace TestConvNet.Tests
             t.workAdd(1, TestConvNet.Sample.origin, false);
             t.workDequeue();
             Assert.True(t.workLived());
+
+            // With no workers, a queued unit is never taken, so it must not keep Pause waiting.
+            t.workingCount = 0;
+            t.threadStart(0);
+            t.OnTrain(2);
+            Assert.False(t.workLived());
         }
 
         [Fact]
